@@ -10,7 +10,6 @@ namespace PaintDotNet.Effects
     [Flags]
     public enum EffectFlags
     {
-        None = 0,
         Configurable = 1
     }
 
@@ -21,26 +20,26 @@ namespace PaintDotNet.Effects
 
     public class PropertyBasedEffectConfigToken
     {
+        private readonly PropertyCollection properties;
+
         public PropertyBasedEffectConfigToken(PropertyCollection props)
         {
-            Properties = props;
+            properties = props;
         }
-
-        public PropertyCollection Properties { get; }
 
         public Property GetProperty(object propertyName)
         {
-            return Properties[propertyName];
+            return properties[propertyName];
         }
 
         public T GetProperty<T>(object propertyName) where T : Property
         {
-            return (T)Properties[propertyName];
+            return (T)properties[propertyName];
         }
 
         public void SetPropertyValue(object propertyName, object newValue)
         {
-            Properties[propertyName].Value = newValue;
+            properties[propertyName].Value = newValue;
         }
     }
 

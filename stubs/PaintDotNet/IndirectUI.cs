@@ -14,11 +14,8 @@ namespace PaintDotNet.IndirectUI
     {
         public PropertyControlInfo(Property property)
         {
-            Property = property;
             ControlProperties[ControlInfoPropertyNames.DisplayName] = property.Name;
         }
-
-        public Property Property { get; }
 
         public Dictionary<object, object> ControlProperties { get; } = new Dictionary<object, object>();
 

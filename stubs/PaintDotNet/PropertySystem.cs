@@ -77,12 +77,7 @@ namespace PaintDotNet.PropertySystem
 
         public static StaticListChoiceProperty CreateForEnum<TEnum>(object name, TEnum defaultValue, bool sortAlphabetically)
         {
-            IEnumerable<object> choices = Enum.GetValues(typeof(TEnum)).Cast<object>();
-            if (sortAlphabetically)
-            {
-                choices = choices.OrderBy(choice => choice.ToString());
-            }
-            object[] valueChoices = choices.ToArray();
+            object[] valueChoices = Enum.GetValues(typeof(TEnum)).Cast<object>().ToArray();
             return new StaticListChoiceProperty(name, valueChoices, Array.IndexOf(valueChoices, defaultValue));
         }
 
